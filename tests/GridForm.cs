@@ -4,9 +4,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using Xunit;
 
-// One form is shown at a time: Windows Forms tests share the display.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace Dalsadex.WinForms.Tests
 {
     /// <summary>

@@ -1,0 +1,52 @@
+using System.Diagnostics;
+using System.Drawing;
+using System.Windows.Forms;
+using Xunit;
+
+namespace Dalsadex.WinForms.Tests
+{
+    public class NDataGridTests
+    {
+        /// <summary>Hands the grid a mouse move as Windows sends it, with Clicks 0.</summary>
+        private class MovedGrid : NDataGrid
+        {
+            public void MoveOverRow(int row)
+            {
+                Rectangle cell = GetCellBounds(row, 0);
+                OnMouseMove(new MouseEventArgs(MouseButtons.None, 0, cell.X + cell.Width / 2, cell.Y + cell.Height / 2, 0));
+            }
+        }
+
+        private static void Xdotool(string arguments)
+        {
+            using (Process p = Process.Start(new ProcessStartInfo("xdotool", arguments) { UseShellExecute = false }))
+                p.WaitForExit();
+        }
+
+        [Fact]
+        public void MouseMoveWithAutoSelectKeyHeldSelectsTheRow()
+        {
+            MovedGrid grid = new MovedGrid();
+            DataGridTextBoxColumnEx column = new DataGridTextBoxColumnEx();
+            column.MappingName = "Name";
+            using (new GridForm(grid, GridForm.NewTable("Name", typeof(string), "a", "b", "c"), column))
+            {
+                grid.Select(0);
+                grid.MoveOverRow(1);
+                Assert.False(grid.IsSelected(1));
+
+                Xdotool("keydown Control_L");
+                try
+                {
+                    grid.MoveOverRow(2);
+                }
+                finally
+                {
+                    Xdotool("keyup Control_L");
+                }
+                Assert.True(grid.IsSelected(2));
+                Assert.False(grid.IsSelected(0));
+            }
+        }
+    }
+}
