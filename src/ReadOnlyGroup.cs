@@ -119,6 +119,16 @@ namespace Dalsadex.WinForms
 
 				}
 			}
+			/// <summary>
+			/// Called when the entry leaves the group: unhooks both handlers and gives the control
+			/// back its look and state if it was made read-only.
+			/// </summary>
+			internal void Detach()
+			{
+				_ctrl.VisibleChanged-=new EventHandler (ReadOnlyChanged_Handler);
+				_rog.ReadOnlyChanged -=new EventHandler (ReadOnlyChanged_Handler);
+				if (_isReadOnly) ReadOnlyOff();
+			}
 			private void ReadOnlyChanged_Handler(object sender, EventArgs e)
 			{
 				if (!_rog.DesignMode)
@@ -213,8 +223,8 @@ namespace Dalsadex.WinForms
 				{
 					if(controlInfo != null)
 					{
-						// Adding again replaces the entry; the old ControlInfo stays hooked to the
-						// events.
+						// Adding again replaces the entry; the old ControlInfo is unhooked first.
+						controlInfo.Detach();
 						_controlInfos.Remove(ctrl);
 					}
 					
@@ -224,8 +234,9 @@ namespace Dalsadex.WinForms
 				{
 					if(controlInfo != null)
 					{
-						// Taking a control out of the group does not unhook its handlers or
-						// restore its look.
+						// Taking a control out of the group unhooks its handlers and restores its
+						// look.
+						controlInfo.Detach();
 						_controlInfos.Remove(ctrl);						
 					}
 				}
