@@ -418,6 +418,13 @@ namespace Dalsadex.WinForms
             // While this row is being edited, the pending checkbox value is drawn, because the row
             // is not updated until Commit.
             object val = (_isEditing && _rowNum == rowNum) ? DataGridCheckBox.CheckValue : GetColumnValueAtRow(source, rowNum);
+            // A CellPainting handler may supply its own brushes.
+            DataGridCellPaintEventArgs e = new DataGridCellPaintEventArgs(rowNum, DataGridTableStyle.GridColumnStyles.IndexOf(this), val);
+            OnCellPainting(e);
+            if (e.BackBrush != null)
+                backBrush = e.BackBrush;
+            if (e.ForeBrush != null)
+                foreBrush = e.ForeBrush;
            
             CheckState st = DataGridCheckBox.FromCheckValue(val);
             Rectangle boxBounds = CalculateCheckBoxBound(bounds, alignToRight);
@@ -452,6 +459,8 @@ namespace Dalsadex.WinForms
                 }
                 bounds.Inflate(1, 1);
             }
+            if (e.DisposeByPainter)
+                e.Dispose();
         }
 
         /// <summary>

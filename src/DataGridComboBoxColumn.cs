@@ -661,8 +661,18 @@ namespace Dalsadex.WinForms
 
     protected override void Paint(Graphics g, Rectangle bounds, CurrencyManager source, int rowNum, System.Drawing.Brush backBrush, System.Drawing.Brush foreBrush, bool alignToRight)
     {
-      string displayText = GetDisplayText(GetColumnValueAtRow(source, rowNum));
+      object value = GetColumnValueAtRow(source, rowNum);
+      // A CellPainting handler may supply its own brushes.
+      DataGridCellPaintEventArgs e = new DataGridCellPaintEventArgs(rowNum, DataGridTableStyle.GridColumnStyles.IndexOf(this), value);
+      OnCellPainting(e);
+      if (e.BackBrush != null)
+        backBrush = e.BackBrush;
+      if (e.ForeBrush != null)
+        foreBrush = e.ForeBrush;
+      string displayText = GetDisplayText(value);
       PaintText(g, bounds, displayText, backBrush, foreBrush, alignToRight);
+      if (e.DisposeByPainter)
+        e.Dispose();
     }
 
     protected override void SetDataGridInColumn(DataGrid value)

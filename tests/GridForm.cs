@@ -1,6 +1,8 @@
 using System;
 using System.Data;
+using System.Diagnostics;
 using System.Drawing;
+using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
@@ -55,9 +57,45 @@ namespace Dalsadex.WinForms.Tests
             Assert.True(Grid.BeginEdit(column, row));
         }
 
+        /// <summary>Draws the grid and reads a pixel near the right edge of a cell.</summary>
+        public Color CellPixel(DataGridColumnStyle column, int row)
+        {
+            Rectangle cell = Grid.GetCellBounds(row, Grid.TableStyles[0].GridColumnStyles.IndexOf(column));
+            using (Bitmap bitmap = new Bitmap(Grid.Width, Grid.Height))
+            {
+                Grid.DrawToBitmap(bitmap, new Rectangle(Point.Empty, Grid.Size));
+                return bitmap.GetPixel(cell.Right - 4, cell.Y + cell.Height / 2);
+            }
+        }
+
         public void Dispose()
         {
             Form.Dispose();
+        }
+    }
+
+    /// <summary>What a user does, sent to the test's X server with xdotool.</summary>
+    internal static class User
+    {
+        public static void Xdotool(string arguments)
+        {
+            using (Process p = Process.Start(new ProcessStartInfo("xdotool", arguments) { UseShellExecute = false }))
+                p.WaitForExit();
+        }
+
+        /// <summary>
+        /// Puts the pointer on the form, so that keys reach it, runs the xdotool command and lets
+        /// the form handle what it sent.
+        /// </summary>
+        public static void Do(Form form, string command)
+        {
+            Point p = form.PointToScreen(new Point(form.ClientSize.Width - 5, form.ClientSize.Height - 5));
+            Xdotool("mousemove " + p.X + " " + p.Y + " " + command);
+            for (int i = 0; i < 20; i++)
+            {
+                Application.DoEvents();
+                Thread.Sleep(10);
+            }
         }
     }
 }

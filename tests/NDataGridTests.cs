@@ -1,4 +1,3 @@
-using System.Diagnostics;
 using System.Drawing;
 using System.Windows.Forms;
 using Xunit;
@@ -17,12 +16,6 @@ namespace Dalsadex.WinForms.Tests
             }
         }
 
-        private static void Xdotool(string arguments)
-        {
-            using (Process p = Process.Start(new ProcessStartInfo("xdotool", arguments) { UseShellExecute = false }))
-                p.WaitForExit();
-        }
-
         [Fact]
         public void MouseMoveWithAutoSelectKeyHeldSelectsTheRow()
         {
@@ -35,14 +28,14 @@ namespace Dalsadex.WinForms.Tests
                 grid.MoveOverRow(1);
                 Assert.False(grid.IsSelected(1));
 
-                Xdotool("keydown Control_L");
+                User.Xdotool("keydown Control_L");
                 try
                 {
                     grid.MoveOverRow(2);
                 }
                 finally
                 {
-                    Xdotool("keyup Control_L");
+                    User.Xdotool("keyup Control_L");
                 }
                 Assert.True(grid.IsSelected(2));
                 Assert.False(grid.IsSelected(0));
