@@ -84,13 +84,15 @@ namespace Dalsadex.WinForms.Tests
         }
 
         /// <summary>
-        /// Puts the pointer on the form, so that keys reach it, runs the xdotool command and lets
-        /// the form handle what it sent.
+        /// Puts the pointer in a corner of the form, so that keys reach it, runs the xdotool
+        /// command, puts the pointer back there, off any cell, and lets the form handle it all.
         /// </summary>
         public static void Do(Form form, string command)
         {
             Point p = form.PointToScreen(new Point(form.ClientSize.Width - 5, form.ClientSize.Height - 5));
-            Xdotool("mousemove " + p.X + " " + p.Y + " " + command);
+            string corner = "mousemove " + p.X + " " + p.Y;
+            Xdotool(corner + " " + command);
+            Xdotool(corner);
             for (int i = 0; i < 20; i++)
             {
                 Application.DoEvents();
