@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Diagnostics;
 using System.Drawing;
-using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
@@ -85,7 +84,8 @@ namespace Dalsadex.WinForms.Tests
 
         /// <summary>
         /// Puts the pointer in a corner of the form, so that keys reach it, runs the xdotool
-        /// command, puts the pointer back there, off any cell, and lets the form handle it all.
+        /// command, puts the pointer back there, off any cell, and lets the form handle it all in
+        /// the application's message loop for a moment (DoEvents skips the key preprocessing).
         /// </summary>
         public static void Do(Form form, string command)
         {
@@ -93,10 +93,13 @@ namespace Dalsadex.WinForms.Tests
             string corner = "mousemove " + p.X + " " + p.Y;
             Xdotool(corner + " " + command);
             Xdotool(corner);
-            for (int i = 0; i < 20; i++)
+            ApplicationContext loop = new ApplicationContext();
+            using (Timer timer = new Timer())
             {
-                Application.DoEvents();
-                Thread.Sleep(10);
+                timer.Interval = 200;
+                timer.Tick += (s, e) => loop.ExitThread();
+                timer.Start();
+                Application.Run(loop);
             }
         }
     }
