@@ -95,12 +95,7 @@ namespace Dalsadex.WinForms.Tests
             using (GridForm f = NewGrid(column))
             {
                 List<string> painted = new List<string>();
-                column.CellPainting += (s, e) =>
-                {
-                    painted.Add(e.Cell.RowNumber + ":" + e.Cell.ColumnNumber + ":" + e.CellValue);
-                    e.BackBrush = new SolidBrush(Color.Lime);
-                    e.DisposeByPainter = true;
-                };
+                column.CellPainting += GridForm.PaintLime(painted);
                 Assert.Equal(Color.Lime.ToArgb(), f.CellPixel(column, 1).ToArgb());
                 Assert.Contains("1:0:2", painted);
             }

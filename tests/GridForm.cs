@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Diagnostics;
 using System.Drawing;
@@ -54,6 +55,20 @@ namespace Dalsadex.WinForms.Tests
         {
             Grid.CurrentCell = new DataGridCell(row, Grid.TableStyles[0].GridColumnStyles.IndexOf(column));
             Assert.True(Grid.BeginEdit(column, row));
+        }
+
+        /// <summary>
+        /// A CellPainting handler that notes each cell painted as row:column:value and paints its
+        /// background lime with a brush of its own.
+        /// </summary>
+        public static DataGridCellPaintEventHandler PaintLime(List<string> painted)
+        {
+            return (s, e) =>
+            {
+                painted.Add(e.Cell.RowNumber + ":" + e.Cell.ColumnNumber + ":" + e.CellValue);
+                e.BackBrush = new SolidBrush(Color.Lime);
+                e.DisposeByPainter = true;
+            };
         }
 
         /// <summary>Draws the grid and reads a pixel near the right edge of a cell.</summary>

@@ -1,4 +1,8 @@
+using System;
+using System.ComponentModel;
 using System.Drawing;
+using System.Drawing.Design;
+using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 
@@ -14,6 +18,24 @@ namespace Dalsadex.WinForms.Tests
                 Rectangle cell = GetCellBounds(row, 0);
                 OnMouseMove(new MouseEventArgs(MouseButtons.None, 0, cell.X + cell.Width / 2, cell.Y + cell.Height / 2, 0));
             }
+        }
+
+        /// <summary>
+        /// The item types that the designer's editor of a property offers to add (the editor's
+        /// protected CreateNewItemTypes, which the designer calls).
+        /// </summary>
+        private static Type[] OfferedTypes(object component, string property)
+        {
+            object editor = TypeDescriptor.GetProperties(component)[property].GetEditor(typeof(UITypeEditor));
+            return (Type[])editor.GetType().GetMethod("CreateNewItemTypes", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(editor, null);
+        }
+
+        [Fact]
+        public void DesignerEditorsOfferTheLibrarysStyles()
+        {
+            Assert.Equal(new[] { typeof(DataGridTextBoxColumnEx), typeof(DataGridCheckBoxColumn), typeof(DataGridComboBoxColumn) },
+                OfferedTypes(new NDataGridTableStyle(), "GridColumnStyles"));
+            Assert.Equal(new[] { typeof(NDataGridTableStyle) }, OfferedTypes(new NDataGrid(), "TableStyles"));
         }
 
         [Fact]
