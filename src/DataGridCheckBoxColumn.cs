@@ -178,11 +178,13 @@ namespace Dalsadex.WinForms
 				return false;
 		}
 		/// <summary>
-		/// Hide first so focus returns to the grid, then leave edit mode. No value is written.
+		/// Hide first so focus returns to the grid, then leave edit mode. No value is written, and
+		/// Paint shows the stored value again.
 		/// </summary>
 		protected override void Abort(int rowNum)
 		{
 			// the changes were aborted.
+			_isEditing = false;
 			HideEditBox();
             EndEdit();
         }
@@ -194,8 +196,8 @@ namespace Dalsadex.WinForms
                 // stored in the row, and a read failure gives DBNull.Value.
                 DataGridCellChangeEventArgs e = new DataGridCellChangeEventArgs(rowNum, _colNum, DataGridCheckBox.CheckValue, GetColumnValueAtRow(dataSource, rowNum));
                 OnCellCommitting(e);
-                // A cancelled commit writes nothing and leaves the checkbox visible. Commit still
-                // returns true on every path, so the grid moves on.
+                // A cancelled commit writes nothing, leaves the checkbox visible and returns false,
+                // so the grid keeps the cell in edit. A failed read or write also returns false.
                 if (!e.Cancel)
                 {
                     
@@ -217,12 +219,12 @@ namespace Dalsadex.WinForms
                     e.CurrentValue = e.ProposedValue;
                     OnCellCommitted(e);
                 }
-                return true;
+                return !e.Cancel;
             }
             catch (System.Exception)
             {
             }
-            return true;
+            return false;
         }
 
 		/// <summary>
@@ -271,25 +273,19 @@ namespace Dalsadex.WinForms
                 }
                 else
                 {
-                    try
-                    {
-                        //check the new value against the updated row
-                        object c = dv[rowNum][MappingName];
-                        //if the commit didn't happen because a check wasn't able to run (i.e. a trappable db exception),
-                        //punch in a manual value
-                        if (c != value)
-                            dv[rowNum][MappingName] = value;
+                    //check the new value against the updated row
+                    object c = dv[rowNum][MappingName];
+                    //if the commit didn't happen because a check wasn't able to run (i.e. a trappable db exception),
+                    //punch in a manual value; a failure here reaches Commit
+                    if (c != value)
+                        dv[rowNum][MappingName] = value;
 
-                        //if we managed to get past all this, and the update/insert was successful
-                        //and we have phantom rows, discard them
-                        if (source.Count > curCount)
-                            dv.Delete(curCount);
+                    //if we managed to get past all this, and the update/insert was successful
+                    //and we have phantom rows, discard them
+                    if (source.Count > curCount)
+                        dv.Delete(curCount);
 
-                        source.Refresh();
-                    }
-                    catch
-                    {
-                    }
+                    source.Refresh();
                 }
             }
         }
@@ -319,6 +315,11 @@ namespace Dalsadex.WinForms
                     // reposition the box.
                     if (!DataGridCheckBox.IsInEditOrNavigateMode)
                     {
+                        _source = source;
+                        // This is -1 if the column is not in GridColumnStyles. Set before the value
+                        // is loaded, so CheckValueChanged reports this cell.
+                        _colNum = DataGridTableStyle.GridColumnStyles.IndexOf(this);
+                        _rowNum = rowNum;
                         //get a new copy of the originating value
                         _oldCheckValue = GetColumnValueAtRow(source, rowNum);
                         //set the checkbox to match the value in the cell. (The checkbox will be turned on if we are clicked later in the method.)
@@ -327,10 +328,6 @@ namespace Dalsadex.WinForms
                         // stored value would fire CheckValueChanged in edit mode and mark the cell
                         // as edited.
                         DataGridCheckBox.IsInEditOrNavigateMode = true;
-                        _source = source;
-                        // This is -1 if the column is not in GridColumnStyles.
-                        _colNum = DataGridTableStyle.GridColumnStyles.IndexOf(this);
-                        _rowNum = rowNum;
 
                         //checks whether the cursor is in the cell
                         if (IsCursorInside(bounds))
@@ -435,6 +432,7 @@ namespace Dalsadex.WinForms
             g.ExcludeClip(boxBounds);
             g.FillRectangle(backBrush, bounds);
             g.Clip = r;
+            r.Dispose();
 
             if (st == CheckState.Indeterminate)
             {

@@ -308,7 +308,7 @@ namespace Dalsadex.WinForms
     protected virtual void EndEdit()
     {
       DataGridTableStyle.DataGrid.Scroll -= DataGrid_Scroll;
-      DataGridComboBox.IsInEditOrNavigateMode = true;
+      DataGridComboBox.IsInEditOrNavigateMode = false;
       Invalidate();
       DataGridTableStyle.DataGrid.Invalidate();
       if (_source != null)
@@ -386,9 +386,9 @@ namespace Dalsadex.WinForms
       format.FormatFlags |= StringFormatFlags.NoWrap;
 
       g.FillRectangle(backBrush, rect);
-      // The text is moved down by twice the width margin (4 pixels), and the height is cut by
-      // twice the height margin (2 pixels).
-      rect.Offset(0, 2 * _widthMargin);
+      // The text is moved down by twice the height margin (2 pixels), and the height is cut by
+      // the same 2 pixels.
+      rect.Offset(0, 2 * _heightMargin);
       rect.Height -= 2 * _heightMargin;
       g.DrawString(displayText, DataGridTableStyle.DataGrid.Font,
         foreBrush, rect, format);
@@ -424,6 +424,8 @@ namespace Dalsadex.WinForms
 
     protected override void Abort(int rowNum)
     {
+      // The aborted choice is dropped, so no later Edit or Commit uses it.
+      _isEditing = false;
       HideEditBox();
       EndEdit();
     }
@@ -437,9 +439,9 @@ namespace Dalsadex.WinForms
       OnCellCommitting(ce);
       if (ce.Cancel)
       {
-        // A cancelled commit still returns true, so the grid treats the edit as finished. Nothing
-        // is written, the combo box stays as it is, and CellValueChanged is not raised.
-        return true;
+        // A cancelled commit returns false, so the grid keeps the cell in edit. Nothing is
+        // written, the combo box stays as it is, and CellValueChanged is not raised.
+        return false;
       }
       DataGridComboBox.Visible = false;
 
@@ -530,21 +532,18 @@ namespace Dalsadex.WinForms
         }
         else
         {
-          try
+          // The value is written only when the stored object is a different reference. A failed
+          // write reaches Commit, which returns false.
+          object v = dv[rowNum][this.MappingName];
+          if (v != value)
           {
-            // The value is written only when the stored object is a different reference.
-            object v = dv[rowNum][this.MappingName];
-            if (v != value)
-            {
-              dv[rowNum][this.MappingName] = value;
-            }
-            if (source.Count > count)
-            {
-              dv.Delete(count);
-            }
-            source.Refresh();
+            dv[rowNum][this.MappingName] = value;
           }
-          catch { }
+          if (source.Count > count)
+          {
+            dv.Delete(count);
+          }
+          source.Refresh();
         }
       }
     }
@@ -585,8 +584,9 @@ namespace Dalsadex.WinForms
           DataGridComboBox.BringToFront();
           DataGridComboBox.Visible = true;
           DataGridComboBox.Focus();
-          // This subscription is matched by the unsubscribe in EndEdit. It hides the combo box
-          // while the grid scrolls.
+          // This subscription is matched by the unsubscribe in EndEdit, and removed first so that
+          // repeated Edit calls hold only one. It hides the combo box while the grid scrolls.
+          DataGridTableStyle.DataGrid.Scroll -= DataGrid_Scroll;
           DataGridTableStyle.DataGrid.Scroll += DataGrid_Scroll;
         }
       }

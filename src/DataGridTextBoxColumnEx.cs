@@ -82,7 +82,7 @@ namespace Dalsadex.WinForms
 		// when cell value subject to Validation.
 		protected override bool Commit(CurrencyManager dataSource, int rowNum)
 		{
-			bool result=true;
+			bool result=false;
 			// Both the text box text and the stored value are passed, so handlers see the proposed
 			// value next to the value it would replace.
 			DataGridCellChangeEventArgs e = new DataGridCellChangeEventArgs(
@@ -92,10 +92,12 @@ namespace Dalsadex.WinForms
 				GetColumnValueAtRow(dataSource,rowNum));
 			OnCellCommitting(e);
 			// When a CellValueChanging handler sets Cancel, base.Commit never runs, nothing is
-			// written back and true is still returned.
+			// written back and false is returned, so the grid keeps the cell in edit.
 			if (!e.Cancel)
 			{
 				result = base.Commit(dataSource, rowNum);
+				// A value that could not be stored raises no CellValueChanged.
+				if (!result) return false;
 				// The grid's current row is moved to the committed row whenever the currency
 				// manager points at another row.
 				if (rowNum != dataSource.Position)
@@ -195,26 +197,24 @@ namespace Dalsadex.WinForms
 				}
 				else
 				{
-					try 
+					// A failure of this write reaches Commit, which then reports the cell as not
+					// committed.
+					// if set value is ok but not send to the row
+					object currentvalue = data[rowNum][MappingName];
+					// This compares references, so a boxed value equal to the stored one is
+					// still written again.
+					if (currentvalue!=value)
 					{
-						// if set value is ok but not send to the row
-						object currentvalue = data[rowNum][MappingName];
-						// This compares references, so a boxed value equal to the stored one is
-						// still written again.
-						if (currentvalue!=value)
-						{
-							// send them
-							data[rowNum][MappingName]=value;
-						}
-						// if unwanted add new occur
-						if (source.Count > counter) 
-						{
-							// delete it
-							data.Delete(counter);
-						}
-						source.Refresh();
+						// send them
+						data[rowNum][MappingName]=value;
 					}
-					catch {}
+					// if unwanted add new occur
+					if (source.Count > counter) 
+					{
+						// delete it
+						data.Delete(counter);
+					}
+					source.Refresh();
 				}
 			}
 		}

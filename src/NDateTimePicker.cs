@@ -77,9 +77,9 @@ namespace Dalsadex.WinForms
 					Value=MinDate;
 					return;
 				}
+				DateTime oldDate=_oldValue;
 				try
 				{
-					DateTime oldDate=_oldValue;
 					DateTime d=oldDate;
 					if (typeof(DateTime)==value.GetType()) 
 					{
@@ -102,7 +102,9 @@ namespace Dalsadex.WinForms
 				}
 				catch (Exception exp)
 				{
-					
+					// The last bound date is put back, so a date that did not take, such as one
+					// outside MinDate and MaxDate, is tried again when it is set next.
+					_oldValue=oldDate;
 					// Without InputErrorThrowsException, text that cannot be parsed is ignored and
 					// the value stays as it was.
 					if (InputErrorThrowsException) throw new ArgumentException("Error converting Text '"+value.ToString()+"' to DateTime.","Text",exp);	

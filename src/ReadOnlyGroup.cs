@@ -43,13 +43,15 @@ namespace Dalsadex.WinForms
 				int style=GetWindowLong(hwnd,GWL_STYLE);
 				if(enable)
 				{
-					EnableWindow(hwnd,enable);
+					// A control that the application disabled through Enabled stays disabled.
+					if (_ctrl.Enabled)
+						EnableWindow(hwnd,enable);
 				}
 				else
 				{
 					// The control is turned off by setting the disabled style bit directly, not
 					// through Enabled, so Enabled does not change; turning it back on goes through
-					// EnableWindow.
+					// EnableWindow, unless Enabled is false.
 					SetWindowLong(hwnd, GWL_STYLE,style|WS_DISABLED);
 				}
 			}

@@ -78,6 +78,23 @@ namespace Dalsadex.WinForms.Tests
         }
 
         [Fact]
+        public void AbortedToggleIsNotPainted()
+        {
+            DataGridCheckBoxColumn column = new DataGridCheckBoxColumn();
+            using (GridForm f = NewGrid(column))
+            {
+                List<string> painted = new List<string>();
+                column.CellPainting += GridForm.PaintLime(painted);
+                f.BeginEdit(column, 0);
+                Box(f).Checked = true;
+                f.Grid.EndEdit(column, 0, true);
+                painted.Clear();
+                f.CellPixel(column, 0);
+                Assert.Contains("0:0:N", painted);
+            }
+        }
+
+        [Fact]
         public void ReadOnlyColumnDoesNotToggleOnClick()
         {
             DataGridCheckBoxColumn column = new DataGridCheckBoxColumn();
@@ -101,6 +118,10 @@ namespace Dalsadex.WinForms.Tests
                 column.CheckValueChanged += (s, e) => reported = e.CurrentValue + ">" + e.ProposedValue;
                 CheckRow0(f, column);
                 Assert.Equal("N>Y", reported);
+                int row = -1;
+                column.CheckValueChanged += (s, e) => row = e.Cell.RowNumber;
+                f.BeginEdit(column, 2);
+                Assert.Equal(2, row);
             }
         }
 

@@ -76,6 +76,39 @@ namespace Dalsadex.WinForms.Tests
         }
 
         [Fact]
+        public void AbortedChoiceIsNotWrittenLater()
+        {
+            DataGridComboBoxColumn column = NewColumn();
+            using (GridForm f = NewGrid(column))
+            {
+                f.BeginEdit(column, 0);
+                User.Do(f.Form, "type L");
+                f.Grid.EndEdit(column, 0, true);
+                f.BeginEdit(column, 2);
+                f.Grid.EndEdit(column, 2, false);
+                Assert.Equal(1, f.Table.Rows[0]["City"]);
+                Assert.Equal(DBNull.Value, f.Table.Rows[2]["City"]);
+            }
+        }
+
+        [Fact]
+        public void RejectedValueRaisesNoCellValueChanged()
+        {
+            DataGridComboBoxColumn column = NewColumn();
+            using (GridForm f = NewGrid(column))
+            {
+                f.Table.Columns["City"].ReadOnly = true;
+                bool changed = false;
+                column.CellValueChanged += (s, e) => changed = true;
+                f.BeginEdit(column, 0);
+                User.Do(f.Form, "type L");
+                f.Grid.EndEdit(column, 0, false);
+                Assert.False(changed);
+                Assert.Equal(1, f.Table.Rows[0]["City"]);
+            }
+        }
+
+        [Fact]
         public void DisplayTextOfNullAndWithoutValueMember()
         {
             ShownColumn column = NewColumn();

@@ -1,3 +1,4 @@
+using System;
 using System.Windows.Forms;
 using Xunit;
 
@@ -58,6 +59,23 @@ namespace Dalsadex.WinForms.Tests
                 column.CellValueChanging += (s, e) => e.Cancel = true;
                 TypeZed(f, column);
                 Assert.Equal("Ann", f.Table.Rows[0]["Name"]);
+            }
+        }
+
+        [Fact]
+        public void TextThatCannotBeStoredRaisesNoCellValueChanged()
+        {
+            DataGridTextBoxColumnEx column = new DataGridTextBoxColumnEx();
+            column.MappingName = "Version";
+            using (GridForm f = new GridForm(GridForm.NewTable("Version", typeof(Version), new Version(1, 0)), column))
+            {
+                bool changed = false;
+                column.CellValueChanged += (s, e) => changed = true;
+                f.BeginEdit(column, 0);
+                User.Do(f.Form, "key ctrl+a type 2.0");
+                f.Grid.EndEdit(column, 0, false);
+                Assert.False(changed);
+                Assert.Equal(new Version(1, 0), f.Table.Rows[0]["Version"]);
             }
         }
     }

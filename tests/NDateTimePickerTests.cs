@@ -67,6 +67,17 @@ namespace Dalsadex.WinForms.Tests
         }
 
         [Fact]
+        public void DateOutOfRangeIsNotRemembered()
+        {
+            NDateTimePicker picker = new NDateTimePicker();
+            picker.MinDate = new DateTime(2000, 1, 1);
+            picker.BindingValue = new DateTime(1999, 5, 5);
+            picker.MinDate = new DateTime(1990, 1, 1);
+            picker.BindingValue = new DateTime(1999, 5, 5);
+            Assert.Equal(new DateTime(1999, 5, 5), picker.Value);
+        }
+
+        [Fact]
         public void ContextMenuSetsMinDateAndToday()
         {
             NDateTimePicker picker = new NDateTimePicker();

@@ -58,6 +58,20 @@ namespace Dalsadex.WinForms.Tests
         }
 
         [Fact]
+        public void ControlDisabledByTheApplicationStaysDisabled()
+        {
+            using (Form form = new Form())
+            {
+                TextBox box = new TextBox();
+                ReadOnlyGroup group = NewGroup(form, box);
+                box.Enabled = false;
+                group.ReadOnly = true;
+                group.ReadOnly = false;
+                Assert.True(StyleDisabled(box));
+            }
+        }
+
+        [Fact]
         public void ControlTakenOutNoLongerFollowsTheGroup()
         {
             using (Form form = new Form())
