@@ -12,9 +12,9 @@ namespace Dalsadex.WinForms
 	]
 	public class NDateTimePicker : System.Windows.Forms.DateTimePicker
 	{
-		ContextMenu contextMenu1;
-		MenuItem menuItem1;
-		MenuItem menuItem2;
+		ContextMenu contextMenu;
+		MenuItem minValueMenuItem;
+		MenuItem todayMenuItem;
 		/// <summary>
 		/// This holds the last date set through BindingValue; a new value equal to it raises no
 		/// event.
@@ -25,16 +25,16 @@ namespace Dalsadex.WinForms
 
 		public NDateTimePicker()
 		{
-			contextMenu1=new ContextMenu();
-			menuItem1=new MenuItem();
-			menuItem2=new MenuItem();
-			menuItem1.Text="MinValue";
-			menuItem1.Click +=new EventHandler(menuItem1_Click);
-			menuItem2.Text="Today";
-			menuItem2.Click +=new EventHandler(menuItem2_Click);
-			contextMenu1.MenuItems.Add(menuItem1);
-			contextMenu1.MenuItems.Add(menuItem2);
-			this.ContextMenu=contextMenu1;
+			contextMenu=new ContextMenu();
+			minValueMenuItem=new MenuItem();
+			todayMenuItem=new MenuItem();
+			minValueMenuItem.Text="MinValue";
+			minValueMenuItem.Click +=new EventHandler(minValueMenuItem_Click);
+			todayMenuItem.Text="Today";
+			todayMenuItem.Click +=new EventHandler(todayMenuItem_Click);
+			contextMenu.MenuItems.Add(minValueMenuItem);
+			contextMenu.MenuItems.Add(todayMenuItem);
+			this.ContextMenu=contextMenu;
 		}
 		[
 		DefaultValue(false),
@@ -132,12 +132,12 @@ namespace Dalsadex.WinForms
 			BindingValue = Value;
 			base.OnValueChanged (eventargs);
 		}
-		private void menuItem1_Click(object sender, EventArgs e)
+		private void minValueMenuItem_Click(object sender, EventArgs e)
 		{
 			Value=MinDate;
 		}
 
-		private void menuItem2_Click(object sender, EventArgs e)
+		private void todayMenuItem_Click(object sender, EventArgs e)
 		{
 			Value=DateTime.Today;
 		}
