@@ -257,8 +257,7 @@ namespace Dalsadex.WinForms
                     // Fallback: add a row and set the value directly. If the count is now above
                     // the snapshot, the row at the old count is deleted. For example, with a
                     // snapshot of 5 and 6 rows after the add, Delete(5) runs.
-                    DataRowView dr;
-                    dr = dv.AddNew();
+                    DataRowView dr = dv.AddNew();
                     //BeginEdit for cleanliness
                     if (!dr.IsEdit)
                         dr.BeginEdit();
@@ -274,10 +273,9 @@ namespace Dalsadex.WinForms
                 else
                 {
                     //check the new value against the updated row
-                    object c = dv[rowNum][MappingName];
                     //if the commit didn't happen because a check wasn't able to run (i.e. a trappable db exception),
                     //punch in a manual value; a failure here reaches Commit
-                    if (c != value)
+                    if (dv[rowNum][MappingName] != value)
                         dv[rowNum][MappingName] = value;
 
                     //if we managed to get past all this, and the update/insert was successful

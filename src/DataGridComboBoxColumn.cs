@@ -534,8 +534,7 @@ namespace Dalsadex.WinForms
         {
           // The value is written only when the stored object is a different reference. A failed
           // write reaches Commit, which returns false.
-          object v = dv[rowNum][this.MappingName];
-          if (v != value)
+          if (dv[rowNum][this.MappingName] != value)
           {
             dv[rowNum][this.MappingName] = value;
           }

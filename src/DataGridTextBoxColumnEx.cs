@@ -200,10 +200,9 @@ namespace Dalsadex.WinForms
 					// A failure of this write reaches Commit, which then reports the cell as not
 					// committed.
 					// if set value is ok but not send to the row
-					object currentvalue = data[rowNum][MappingName];
 					// This compares references, so a boxed value equal to the stored one is
 					// still written again.
-					if (currentvalue!=value)
+					if (data[rowNum][MappingName]!=value)
 					{
 						// send them
 						data[rowNum][MappingName]=value;

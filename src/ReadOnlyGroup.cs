@@ -209,8 +209,7 @@ namespace Dalsadex.WinForms
 
 		public bool CanExtend(object extendee)
 		{
-			bool isCtrl=extendee is Control;
-			return isCtrl;
+			return extendee is Control;
 		}
 
 		public  void SetIsInGroup(object ctrl, bool bValue)
