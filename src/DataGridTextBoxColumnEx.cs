@@ -170,9 +170,9 @@ namespace Dalsadex.WinForms
 		{
 			// Writing happens only for DataView sources; for any other list the value is silently
 			// dropped.
-			if (source.List as DataView != null)
+			DataView data = source.List as DataView;
+			if (data != null)
 			{
-				DataView data = (DataView)source.List;
 				// current count
 				int counter = source.Count;
 				// set value

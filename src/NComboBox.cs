@@ -187,7 +187,7 @@ namespace Dalsadex.WinForms
             {
                 // This matches only Ctrl+V with no other modifier. Ctrl+Shift+V, for example,
                 // falls through to the base handling.
-                if ((int)keyData == (int)Keys.Control + (int)Keys.V)
+                if (keyData == (Keys.Control | Keys.V))
                 {
                     return true;
                 }
