@@ -488,14 +488,14 @@ namespace Dalsadex.WinForms
 		/// </summary>
 		protected override object GetColumnValueAtRow(CurrencyManager source, int rowNum)
 		{
-            object a = DBNull.Value;
+            object value = DBNull.Value;
             try
             {
-                a = base.GetColumnValueAtRow(source, rowNum);
+                value = base.GetColumnValueAtRow(source, rowNum);
             }
             catch{}
-            if (a != null)
-                return a;
+            if (value != null)
+                return value;
             return DBNull.Value;
         }
 

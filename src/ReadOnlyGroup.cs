@@ -212,7 +212,7 @@ namespace Dalsadex.WinForms
 			return extendee is Control;
 		}
 
-		public  void SetIsInGroup(object ctrl, bool bValue)
+		public  void SetIsInGroup(object ctrl, bool isInGroup)
 		{
 			if (ctrl != null )
 			{
@@ -220,7 +220,7 @@ namespace Dalsadex.WinForms
 					throw new InvalidOperationException(
 						ctrl.GetType().ToString() + " is not supported.");
 				ControlInfo controlInfo = GetControlInfo(ctrl);
-				if (bValue)
+				if (isInGroup)
 				{
 					if(controlInfo != null)
 					{
