@@ -6,7 +6,7 @@ namespace Dalsadex.WinForms
  #region "DataGridCheckBox"
  
     /// <summary>
-    /// Does not inherit from the CheckBox class, but from a class derived from
+    /// Does not inherit from the CheckBox class, but from a class derived
     /// from the CheckBox class so that we can access its functionality
     /// </summary>
     [ToolboxItem(false)]
@@ -16,7 +16,7 @@ namespace Dalsadex.WinForms
         private DataGrid _dataGrid;
         private bool _isInEditOrNavigateMode;
         /// <summary>
-        /// Client method for BooleanCheckBoxColumn to set the grid
+        /// Client method for DataGridCheckBoxColumn to set the grid
         /// </summary>
         /// <param name="parentGrid"></param>
         public void SetDataGrid(DataGrid parentGrid)
