@@ -60,11 +60,12 @@ static struct entry *find(void *hwnd, int index)
 		if (table[i].hwnd == hwnd && table[i].index == index)
 			return &table[i];
 	if (count == capacity) {
-		struct entry *grown = realloc(table, (capacity ? capacity * 2 : 64) * sizeof *table);
+		int grown_capacity = capacity ? capacity * 2 : 64;
+		struct entry *grown = realloc(table, grown_capacity * sizeof *table);
 		if (grown == NULL)
 			return NULL;
 		table = grown;
-		capacity = capacity ? capacity * 2 : 64;
+		capacity = grown_capacity;
 	}
 	table[count].hwnd = hwnd;
 	table[count].index = index;
